@@ -50,32 +50,23 @@ namespace KEdPmiasBD
             catch (FaultException ex)
             {
                 // FaultException derives from CommunicationException, so this handler must stay
-                // first. Otherwise a server-side fault would trigger a re-login and a second
-                // apply.
+                // first. Otherwise a server-side fault would trigger a re-login and be reported
+                // as a dropped connection.
                 throw new COMException(ex.Message);
             }
 			catch (CommunicationException e)
 			{
-				// Rebuilds the channel and logs in again with the stored login data, then retries
-				// once. A second failure leaves this handler as a raw WCF exception, not a
-				// COMException.
+				// Rebuilds the channel and logs in again with the stored login data, but reports
+				// the error instead of sending the delta again: the server may already have
+				// applied it.
 				InicializaServer();
-				result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (result == null)
-					return DBNull.Value;
-				else
-					return result;
+				throw new COMException(e.GetType().FullName + Message);
             }
 			catch (TimeoutException e)
 			{
-				// A timeout gets the same single reconnect-and-retry. If the first attempt reached
-				// the server, the delta may be applied twice.
+				// A timeout gets the same reconnect and report.
 				InicializaServer();
-				result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (result == null)
-					return DBNull.Value;
-				else
-					return result;
+				throw new COMException(e.GetType().FullName + Message);
 			}
             catch (Exception ex)
             {
@@ -160,8 +151,7 @@ namespace KEdPmiasBD
             }
             catch (TimeoutException e)
             {
-                // Unlike ApplyUpdates and GetRecords, a timeout here is reported rather than
-                // retried.
+                // Unlike GetRecords, a timeout here is reported without reconnecting.
                 throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception ex)
@@ -482,27 +472,15 @@ namespace KEdPmiasBD
             }
 			catch (CommunicationException e)
 			{
-				// The input is cast again because the locals of the try block are out of scope
-				// here. The statement is retried once after re-login.
+				// The channel is rebuilt after re-login, but the statement is not run again: the
+				// server may already have run it.
 				InicializaServer();
-				object[] DataIN = (object[])pDataIN;
-				object[] DataOUT;
-				int result;
-
-				result = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
-				pDataOUT = DataOUT;
-				return result;
+				throw new COMException(e.GetType().FullName + "  " + Message);
 			}
 			catch (TimeoutException e)
 			{
 				InicializaServer();
-				object[] DataIN = (object[])pDataIN;
-				object[] DataOUT;
-				int result;
-
-				result = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
-				pDataOUT = DataOUT;
-				return result;
+				throw new COMException(e.GetType().FullName + "  " + Message);
 			}
 			catch (Exception ex)
 			{
@@ -513,17 +491,18 @@ namespace KEdPmiasBD
         /// <summary>
         /// Order matters: the channel must be rebuilt from the stored address values before the
         /// login, or the login would go through the broken channel. A result of 1 counts as a
-        /// failed login.
+        /// failed login, and so does the 0 that ProgramLogin returns with 0 in p_data_out when
+        /// the connection or a timeout fails.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
         /// <summary>
         /// Both values are kept so InicializaServer can rebuild the same connection. Calling this
-        /// replaces com without closing the previous channel.
+        /// aborts the previous channel once the new one is made.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -533,6 +512,8 @@ namespace KEdPmiasBD
 				valueA,
 				valueB);
 
+			if (com != null)
+				((IClientChannel)com).Abort();
 			com = serviceWrapper.Channel;
 		}
 		private void OnChannelFaulted(

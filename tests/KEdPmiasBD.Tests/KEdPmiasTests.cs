@@ -201,13 +201,23 @@ namespace KEdPmiasBD.Tests
             object parametros = "";
             Assert.Null(GetRecords("select", ref parametros));
             Assert.Equal(0, cuenta);
+        }
+
+        [Fact]
+        public void TrasUnaConexionCaida_LasEscriturasSeReconectanSinReenviarse()
+        {
+            Conectar("clave");
+            Reiniciar();
             object delta = new object[] { 1 };
-            Reiniciar();
+            string consola = Consola(() => Assert.EndsWith(Inactividad, Assert.Throws<COMException>(
+                () => pmias.AS_ApplyUpdates("clientes", delta, 0, out cuenta, ref owner)).Message));
+            Assert.DoesNotContain("AS_ApplyUpdates", consola);
             Assert.Equal(DBNull.Value, pmias.AS_ApplyUpdates("clientes", delta, 0, out cuenta, ref owner));
-            Assert.Equal(delta, GetRecords("select", ref parametros));
             Reiniciar();
+            consola = Consola(() => Assert.EndsWith(Inactividad, Assert.Throws<COMException>(
+                () => pmias.EjecutarSQL(new object[] { "select 1" }, out datos, out error)).Message));
+            Assert.DoesNotContain("EjecutarSQL", consola);
             Assert.Equal(1, pmias.EjecutarSQL(new object[] { "select 1" }, out datos, out error));
-            Assert.Equal(new object[] { "select 1" }, datos);
         }
 
         [Fact]

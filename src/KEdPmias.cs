@@ -25,8 +25,8 @@ namespace KEdPmiasBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Appended to the exception type name for connection and timeout errors that are not
         /// retried, so the COM caller sees this text instead of the WCF detail.
@@ -496,7 +496,7 @@ namespace KEdPmiasBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }
@@ -506,8 +506,8 @@ namespace KEdPmiasBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 			ServiceWrapper<IKEdPmiasWCF> serviceWrapper = new ServiceWrapper<IKEdPmiasWCF>(
 				valueA,
 				valueB);

@@ -9,18 +9,18 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Opens a session channel to the application server listening at
-    /// net.tcp://valueA:valueB/ followed by the contract's name, valueA being the host and
-    /// valueB the TCP port. The binding has no security, because callers hand no credentials.
+    /// net.tcp://host:port/ followed by the contract's name. The binding has no security,
+    /// because callers hand no credentials.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(
                 new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             OperationKnownTypes.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
         }

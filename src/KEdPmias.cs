@@ -38,10 +38,9 @@ namespace KEdPmiasBD
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object result;
             try
             {
-				result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 				if (result == null)
 					return DBNull.Value;
 				else
@@ -85,7 +84,7 @@ namespace KEdPmiasBD
             object[] o_params;
             // The contract takes object[], so a scalar parameter is wrapped in a one-element
             // array.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 o_params = (object[])Params;
             else
             {
@@ -409,8 +408,7 @@ namespace KEdPmiasBD
 			try
 			{
 				object[] DataIN = (object[])pDataIN;
-				int result = com.GenerarRMT(DataIN);
-				return result;
+				return com.GenerarRMT(DataIN);
 			}
 			catch (FaultException ex)
 			{
@@ -460,9 +458,7 @@ namespace KEdPmiasBD
             {
                 object[] DataIN = (object[])pDataIN;
                 object[] DataOUT;
-                int result;
-
-				result = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
+                int result = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
                 pDataOUT = DataOUT;
                 return result;
             }

@@ -103,14 +103,14 @@ namespace KEdPmiasBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref o_params, ref OwnerData);
                 Params = "";
                 return result;
             }
-            catch (TimeoutException e)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref o_params, ref OwnerData);
@@ -143,7 +143,7 @@ namespace KEdPmiasBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException e)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, o_datain);
@@ -168,7 +168,7 @@ namespace KEdPmiasBD
 			{
 				throw new COMException(ex.Message);
 			}
-			catch (CommunicationException e)
+			catch (CommunicationException)
 			{
 				InicializaServer();
 				return com.AS_GetProviderNames();
@@ -192,7 +192,7 @@ namespace KEdPmiasBD
 			{
 				throw new COMException(ex.Message);
 			}
-			catch (CommunicationException e)
+			catch (CommunicationException)
 			{
 				InicializaServer();
 				return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -216,7 +216,7 @@ namespace KEdPmiasBD
 			{
 				throw new COMException(ex.Message);
 			}
-			catch (CommunicationException e)
+			catch (CommunicationException)
 			{
 				InicializaServer();
 				return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
